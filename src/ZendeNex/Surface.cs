@@ -4,7 +4,7 @@ namespace ZendeNex {
   using System.Html;
   using System.Runtime.CompilerServices;
   using jQueryApi;
-  using jQueryApi.UI.Widgets;
+  using UI = jQueryApi.UI;
 
   //
   // Manages window sizing/placement

@@ -1,0 +1,7 @@
+namespace ZendeNex.Jarvis {
+	/// <summary>
+	/// What SqlThingData.OnScreen puts into a thing.
+	/// </summary>
+	public sealed class OnScreen {
+	}
+}
