@@ -93,7 +93,7 @@ class Emitter {
       }
       else if (m is ConstructorDeclarationSyntax cd && sym.IsStatic) {
         fnThis.Add(false);
-        init.Append(Block(cd.Body!));
+        init.Append("(function () {\n" + Block(cd.Body!) + "})();\n");
         fnThis.RemoveAt(fnThis.Count - 1);
       }
     }
