@@ -98,8 +98,8 @@ namespace ZendeNex {
     public static extern double PxPerEm();
 
     public static double PxPerEm(jQueryObject el) {
-      // If el is empty, the body is measured.
-      Element where = el[0] ?? Document.Body;
+      // If el is empty or omitted, the body is measured.
+      Element where = (el != null ? el[0] : null) ?? Document.Body;
       Element div = Document.CreateElement("div");
       div.Style.Position = "absolute";
       div.Style.Width = "1000em";
