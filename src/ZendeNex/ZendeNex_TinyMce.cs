@@ -161,9 +161,9 @@ namespace ZendeNex
 
 		public static void ClearDirty(string editorId) {
 			var ed = Script.Literal("tinymce.get({0})",editorId);
-			// Storing the current raw content as startContent makes isDirty report false until the
-			// content changes again.
-			Script.Literal("{0}.startContent = tinymce.trim({0}.getContent({{format : 'raw', no_events : 1}}))", ed);
+			// Storing the current raw content as startContent, and clearing TinyMCE 4's dirty flag,
+			// makes isDirty report false until the content changes again.
+			Script.Literal("{0}.startContent = tinymce.trim({0}.getContent({{format : 'raw', no_events : 1}})); {0}.isNotDirty = true", ed);
 		}
 
 		public static object Focus(string editorId) {
