@@ -57,7 +57,7 @@ test("the spinner nests, answers the Spinner event, shows a message, and SpinWai
   } finally { await page.close(); }
 });
 
-test("the glass catches a mousedown once, is rebuilt on resize, and GlassOff(true) skips its handler", async () => {
+test("the glass catches a mousedown once, is rebuilt on resize, GlassOff(true) skips its handler, ReSurface resizes", async () => {
   const page = await open();
   try {
     await page.setViewportSize({ width: 800, height: 600 });
@@ -71,6 +71,14 @@ test("the glass catches a mousedown once, is rebuilt on resize, and GlassOff(tru
     await page.evaluate(() => Surface.glass());
     await page.mouse.click(10, 10);
     assert.strictEqual(await page.evaluate(() => $(".VirtualGlass").length), 1);
+    const sizes = await page.evaluate(() => {
+      Surface.hider(true);
+      $("<div style='width:1500px;height:1200px'></div>").appendTo("body");
+      Surface.reSurface();
+      const doc = $(document).width() + "x" + $(document).height();
+      return $("#HiderSurface, .VirtualGlass").map((i, el) => $(el).width() + "x" + $(el).height() === doc && doc).get();
+    });
+    assert.deepStrictEqual(sizes, ["1508x1216", "1508x1216"]);
   } finally { await page.close(); }
 });
 
