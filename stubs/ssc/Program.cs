@@ -106,7 +106,7 @@ class Emitter {
   }
 
   static string Default(ITypeSymbol t) => t.SpecialType == SpecialType.System_Boolean ? "false"
-    : t.TypeKind == TypeKind.Enum || t.SpecialType is SpecialType.System_Int32 or SpecialType.System_Double or SpecialType.System_Int64 or SpecialType.System_Single or SpecialType.System_Byte ? "0" : "null";
+    : t.TypeKind == TypeKind.Enum || t.SpecialType is SpecialType.System_Int32 or SpecialType.System_Double ? "0" : "null";
   static bool IsStatic(SyntaxTokenList mods) => mods.Any(SyntaxKind.StaticKeyword) || mods.Any(SyntaxKind.ConstKeyword);
 
   static bool Has(ISymbol s, string attr) => Attr(s, attr) != null;
@@ -169,8 +169,6 @@ class Emitter {
       case ReturnStatementSyntax r: return r.Expression == null ? "return;\n" : $"return {Expr(r.Expression)};\n";
       case ThrowStatementSyntax t: return $"throw {Expr(t.Expression!)};\n";
       case WhileStatementSyntax w: return $"while ({Expr(w.Condition)}) {Inner(w.Statement)}";
-      case ForStatementSyntax f:
-        return $"for ({(f.Declaration != null ? Stmt(SyntaxFactory.LocalDeclarationStatement(f.Declaration)).TrimEnd('\n', ';') : string.Join(", ", f.Initializers.Select(Expr)))}; {(f.Condition != null ? Expr(f.Condition) : "")}; {string.Join(", ", f.Incrementors.Select(Expr))}) {Inner(f.Statement)}";
       case ForEachStatementSyntax fe: {
         var n = ++tmp;
         var v = Id(fe.Identifier.Text);
@@ -180,11 +178,8 @@ class Emitter {
         return $"for (let $a{n} = {Expr(fe.Expression)}, $i{n} = 0; $i{n} < $a{n}.length; $i{n}++) {{\nlet {v} = $a{n}[$i{n}];\n{Inner(fe.Statement)}}}\n";
       }
       case TryStatementSyntax t:
-        return "try {\n" + Block(t.Block) + "}\n" + string.Concat(t.Catches.Select(c => $"catch ({(c.Declaration?.Identifier.Text is { Length: > 0 } id ? Id(id) : "$e")}) {{\n{Block(c.Block)}}}\n"))
-          + (t.Finally != null ? "finally {\n" + Block(t.Finally.Block) + "}\n" : "");
-      case BreakStatementSyntax: return "break;\n";
+        return "try {\n" + Block(t.Block) + "}\n" + string.Concat(t.Catches.Select(c => $"catch ({(c.Declaration?.Identifier.Text is { Length: > 0 } id ? Id(id) : "$e")}) {{\n{Block(c.Block)}}}\n"));
       case ContinueStatementSyntax: return "continue;\n";
-      case EmptyStatementSyntax: return ";\n";
     }
     throw Unsupported(s);
   }
@@ -210,7 +205,7 @@ class Emitter {
       if (c.HasValue) return Lit(c.Value);
     }
     switch (e) {
-      case LiteralExpressionSyntax l: return l.IsKind(SyntaxKind.DefaultLiteralExpression) ? "null" : Lit(l.Token.Value);
+      case LiteralExpressionSyntax l: return Lit(l.Token.Value);
       case ParenthesizedExpressionSyntax p: return "(" + Expr(p.Expression) + ")";
       case CastExpressionSyntax c: return Expr(c.Expression);
       case BinaryExpressionSyntax b: {
@@ -227,7 +222,6 @@ class Emitter {
       case TypeOfExpressionSyntax t: return TypeRef(model.GetTypeInfo(t.Type).Type!);
       case ElementAccessExpressionSyntax ea: return $"{Sub(ea.Expression)}[{Expr(ea.ArgumentList.Arguments[0].Expression)}]";
       case ArrayCreationExpressionSyntax ac: return "[" + string.Join(", ", ac.Initializer?.Expressions.Select(Expr) ?? []) + "]";
-      case ImplicitArrayCreationExpressionSyntax ic: return "[" + string.Join(", ", ic.Initializer.Expressions.Select(Expr)) + "]";
       case ParenthesizedLambdaExpressionSyntax pl: return Function(pl.ParameterList, pl.Body, true, Returns(pl));
       case SimpleLambdaExpressionSyntax sl: return Function(SyntaxFactory.ParameterList(SyntaxFactory.SingletonSeparatedList(sl.Parameter)), sl.Body, true, Returns(sl));
       case AnonymousMethodExpressionSyntax am: return Function(am.ParameterList, am.Block, true);
@@ -325,7 +319,6 @@ class Emitter {
         pairs.Add((args[i].StartsWith("\"") ? args[i] : "[" + args[i] + "]") + ": " + args[i + 1]);
       return "{ " + string.Join(", ", pairs.Concat(inits)) + " }";
     }
-    var created = $"new {TypeRef(t)}({string.Join(", ", args)})";
-    return inits.Count == 0 ? created : $"Object.assign({created}, {{ {string.Join(", ", inits)} }})";
+    return $"new {TypeRef(t)}({string.Join(", ", args)})";
   }
 }

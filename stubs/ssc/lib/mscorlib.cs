@@ -40,10 +40,7 @@ namespace System {
   public struct Void { }
   public struct Boolean { }
   public struct Char { }
-  public struct Byte { }
   public struct Int32 { }
-  public struct Int64 { }
-  public struct Single { }
   public struct Double { }
   public struct IntPtr { }
   public abstract class Array { public extern int Length { get; } }
