@@ -51,7 +51,7 @@ class Emitter {
           body.Append($"{name} = {{ {string.Join(", ", ed.Members.Select(m => $"{m.Identifier.Text}: {Lit(model.GetDeclaredSymbol(m)!.ConstantValue)}"))} }};\n");
           continue;
         }
-        EmitClass((TypeDeclarationSyntax)td, t, name, body);
+        EmitClass((TypeDeclarationSyntax)td, name, body);
       }
     }
     foreach (var ns in namespaces) sb.Append($"window.{ns} = window.{ns} || {{}};\n");
@@ -59,7 +59,7 @@ class Emitter {
     return sb.ToString();
   }
 
-  void EmitClass(TypeDeclarationSyntax td, INamedTypeSymbol t, string name, StringBuilder sb) {
+  void EmitClass(TypeDeclarationSyntax td, string name, StringBuilder sb) {
     var ctor = td.Members.OfType<ConstructorDeclarationSyntax>().FirstOrDefault(c => !c.Modifiers.Any(SyntaxKind.StaticKeyword));
     var fields = td.Members.OfType<FieldDeclarationSyntax>().SelectMany(f => f.Declaration.Variables.Select(v => (f, v))).ToList();
     var ctorBody = new StringBuilder();
@@ -174,7 +174,7 @@ class Emitter {
         var v = Id(fe.Identifier.Text);
         var t = model.GetTypeInfo(fe.Type).Type!;
         if (t.Name == "KeyValuePair")
-          return $"for (let $k{n} in ($d{n} = {Expr(fe.Expression)})) {{\nlet {v} = {{ key: $k{n}, value: $d{n}[$k{n}] }};\n{Inner(fe.Statement)}}}\nvar $d{n};\n";
+          return $"const $d{n} = {Expr(fe.Expression)};\nfor (let $k{n} in $d{n}) {{\nlet {v} = {{ key: $k{n}, value: $d{n}[$k{n}] }};\n{Inner(fe.Statement)}}}\n";
         return $"for (let $a{n} = {Expr(fe.Expression)}, $i{n} = 0; $i{n} < $a{n}.length; $i{n}++) {{\nlet {v} = $a{n}[$i{n}];\n{Inner(fe.Statement)}}}\n";
       }
       case TryStatementSyntax t:
@@ -237,7 +237,8 @@ class Emitter {
 
   // A name or member access that is not called: a value, property, type or method group.
   string Member(ExpressionSyntax e) {
-    var s = model.GetSymbolInfo(e).Symbol ?? model.GetSymbolInfo(e).CandidateSymbols.FirstOrDefault();
+    var info = model.GetSymbolInfo(e);
+    var s = info.Symbol ?? info.CandidateSymbols.FirstOrDefault();
     var target = e is MemberAccessExpressionSyntax ma ? ma.Expression : null;
     switch (s) {
       case null: throw Unsupported(e);
@@ -291,7 +292,7 @@ class Emitter {
       var code = (string)model.GetConstantValue(inv.ArgumentList.Arguments[0].Expression).Value!;
       return args.Count == 1 ? code : Fill(code, args.Skip(1).Select(Wrap).ToList());
     }
-    if (m.ContainingType.Name == "Script" && m.Name == "Value") return $"({Sub((ExpressionSyntax)inv.ArgumentList.Arguments[0].Expression)} || {Sub(inv.ArgumentList.Arguments[1].Expression)})";
+    if (m.ContainingType.Name == "Script" && m.Name == "Value") return $"({Wrap(args[0])} || {Wrap(args[1])})";
     var self = m.IsStatic ? null : target != null ? Sub(target) : This();
     if (Has(m, "ScriptSkip")) return self!;
     var alias = AttrArg(m, "ScriptAlias");
@@ -305,14 +306,13 @@ class Emitter {
 
   string Creation(ObjectCreationExpressionSyntax oc) {
     var t = (INamedTypeSymbol)model.GetTypeInfo(oc).Type!;
-    var args = Args(model.GetOperation(oc));
+    var op = (IObjectCreationOperation)model.GetOperation(oc)!;
+    var args = Args(op);
     var sn = AttrArg(t, "ScriptName");
     var inits = oc.Initializer?.Expressions.OfType<AssignmentExpressionSyntax>()
       .Select(a => $"{Name(model.GetSymbolInfo(a.Left).Symbol!)}: {Expr(a.Right)}").ToList() ?? new List<string>();
-    if (sn == "Array") {
-      var op = (IObjectCreationOperation)model.GetOperation(oc)!;
+    if (sn == "Array")
       return op.Arguments.Length == 1 && op.Arguments[0].ArgumentKind != ArgumentKind.ParamArray ? args[0] : "[" + string.Join(", ", args) + "]";
-    }
     if (sn == "Object") {
       var pairs = new List<string>();
       for (var i = 0; i + 1 < args.Count; i += 2)
