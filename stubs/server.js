@@ -29,7 +29,8 @@ function page(title, body) {
     `<body style="color:#fff;background:#000;font-family:sans-serif">${body}</body></html>`;
 }
 
-const callLoginFn = "<script>var w = window.opener && window.opener.LoginFn ? window.opener : window.parent; w.LoginFn();</script>";
+// Calls LoginFn on the window that opened the page, or on the one that frames it.
+const loginFnCall = "var w = window.opener && window.opener.LoginFn ? window.opener : window.parent; w.LoginFn();";
 const esc = (s) => String(s).replace(/[&<>"']/g, (c) => "&#" + c.charCodeAt(0) + ";");
 
 function loginForm(msg) {
@@ -80,14 +81,14 @@ function handle(req, res, body) {
     if (!name) return send(res, 200, types[".html"], loginForm("Enter a name to sign in."));
     const sid = crypto.randomUUID();
     sessions.set(sid, { userId: "member-" + name.toLowerCase(), user: name });
-    return send(res, 200, types[".html"], page("Signed in", `<p>Signed in as ${esc(name)}</p>` + callLoginFn), { "Set-Cookie": `sid=${sid}; Path=/; SameSite=Lax` });
+    return send(res, 200, types[".html"], page("Signed in", `<p>Signed in as ${esc(name)}</p><script>${loginFnCall}</script>`), { "Set-Cookie": `sid=${sid}; Path=/; SameSite=Lax` });
   }
   if (p === "/session/user_settings.php") {
-    if (req.method === "POST") return send(res, 200, types[".html"], page("Signed out", "<p>Signed out</p>" + callLoginFn), { "Set-Cookie": "sid=; Path=/; Max-Age=0" });
+    if (req.method === "POST") return send(res, 200, types[".html"], page("Signed out", `<p>Signed out</p><script>${loginFnCall}</script>`), { "Set-Cookie": "sid=; Path=/; Max-Age=0" });
     const user = session(req).user;
     return send(res, 200, types[".html"], page("Settings", `<p class="member">${user ? esc(user) : "Nobody is signed in"}</p>` +
       `<form method="post"><button type="submit" name="signout" value="1">Sign out</button> ` +
-      `<button type="button" onclick="var w = window.opener && window.opener.LoginFn ? window.opener : window.parent; w.LoginFn();">Done</button></form>`));
+      `<button type="button" onclick="${loginFnCall}">Done</button></form>`));
   }
   // Static files: the site from web/, the built script and the npm packages.
   const base = p.startsWith("/bin/") || p.startsWith("/node_modules/") ? root : path.join(root, "web");
