@@ -20,10 +20,11 @@ async function open() {
   return page;
 }
 
-// Runs fn(done) in the page and resolves with what it hands to done.
+// Runs fn(done) in the page and resolves with what it hands to done, or fails after 20 s.
 function run(page, fn, arg) {
   return page.evaluate(([src, arg]) => new Promise((done, fail) => {
     window.addEventListener("error", (e) => fail(e.message));
+    setTimeout(() => fail("timed out"), 20000);
     eval("(" + src + ")")(done, arg);
   }), [fn.toString(), arg]);
 }

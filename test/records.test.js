@@ -10,7 +10,7 @@ function signIn(page, name) {
   }, name);
 }
 
-test("a member stores, finds, reads back and removes records on the server; an empty load gives a fresh instance", async () => {
+test("a member stores, finds, reads back and removes records on the server; an empty load gives a fresh instance; more is not stored", async () => {
   const page = await open();
   try {
     await signIn(page, "Ann");
@@ -36,6 +36,8 @@ test("a member stores, finds, reads back and removes records on the server; an e
         .addDx((a) => out.byId = a.result.map((x) => x.id === td.id))
         .addAw(SqlThings.retrieveThingsAw, null, Z.Snsb.masterId)
         .addDx((a) => out.byUser = a.result.length)
+        .addAw(SqlThings.retrieveThingsAw, null, null)
+        .addDx((a) => out.none = a.result.length)
         .addAw(SqlThings.searchThingsAw, "HELLO")
         .addDx((a) => out.found = a.result.map((x) => x.thing.text))
         .addAw(SqlThings.retrieveTopicsAw, "nothing", Z.Snsb.masterId)
@@ -44,12 +46,26 @@ test("a member stores, finds, reads back and removes records on the server; an e
         .addDx((a) => out.removed = a.result)
         .addAw(SqlThings.removeThingAw, td.id)
         .addDx((a) => out.removedAgain = a.result)
+        .addDl((a) => SqlThings.storeThingAw(a, { topic: "plain", thing: { text: "p" } }))
+        .addDl((a) => SqlThings.retrieveThingsAw(a, a.TheThing.id))
+        .addDx((a) => out.plain = a.result.map((x) => x.thing.text))
         .addDx(() => done(out))
         .commit();
     });
     assert.deepStrictEqual(r, { storedTopic: true, storedThing: true, first: "second", list: 2, classed: "Hello world", path: "/notes",
-      byId: [true], byUser: 2, found: ["Hello world"], fresh: true, removed: true, removedAgain: false });
+      byId: [true], byUser: 2, none: 0, found: ["Hello world"], fresh: true, removed: true, removedAgain: false, plain: ["p"] });
     assert.deepStrictEqual(page.errors, []);
+    // Once the server has signed the member out, the record goes to the login-error handler,
+    // still without the records that its more field references.
+    const kept = await run(page, (done) => {
+      const Z = ZendeNex, td = new Z.SqlThingData().Topic("linked").Thing({ text: "top" });
+      td.more = [new Z.SqlThingData().Thing({ text: "referenced" })];
+      fetch("/session/user_settings.php", { method: "POST" }).then(() => new Z.Await()
+        .addDl((a) => SqlThings.storeThingAw(a, td))
+        .addDx(() => done([sessionStorage.getItem("linked"), td.more.length]))
+        .commit());
+    });
+    assert.deepStrictEqual([kept[0].includes("top"), kept[0].includes("referenced"), kept[1]], [true, false, 1]);
   } finally { await page.close(); }
 });
 
@@ -75,12 +91,13 @@ test("a visitor's secret record is kept in session storage", async () => {
   } finally { await page.close(); }
 });
 
-test("AlsoIdList takes a list or a dictionary's keys; Deserialize gives null for empty and bad JSON", async () => {
+test("AlsoIdList takes a list or a dictionary's keys; Deserialize gives null for empty and bad JSON; Isa takes a type or a path", async () => {
   const page = await open();
   try {
     const r = await page.evaluate(() => [SqlThings.alsoIdList(["a", "b"]), SqlThings.alsoIdList({ c: 1 }),
-      SqlThings.deserialize(""), SqlThings.deserialize("{bad"), SqlThings.deserialize('{"x":1}').x]);
-    assert.deepStrictEqual(r, [["(a)", "(b)"], ["(c)"], null, null, 1]);
+      SqlThings.deserialize(""), SqlThings.deserialize("{bad"), SqlThings.deserialize('{"x":1}').x,
+      new ZendeNex.SqlThingData().Isa("/a/b").isa, new ZendeNex.SqlThingData().Isa(ZendeNex.SqlThingsClipboard).isa, new ZendeNex.SqlThingData().Isa(null).isa]);
+    assert.deepStrictEqual(r, [["(a)", "(b)"], ["(c)"], null, null, 1, "/a/b", "ZendeNex.SqlThingsClipboard", null]);
     assert.match(page.errors.join(), /SqlThings.Deserialize/);
   } finally { await page.close(); }
 });

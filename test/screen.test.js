@@ -21,13 +21,19 @@ test("Surface's counted hider swallows mouse events; HiderAw goes on", async () 
       Surface.hider(true, 0.5, "white");
       out.given = [$("#HiderSurface").css("opacity"), $("#HiderSurface").css("background-color")];
       Surface.hider(false);
+      Surface.hider(false);
+      Surface.hider(true);
+      Surface.hider(true);
+      out.afterStrayOff = document.querySelectorAll("#HiderSurface").length;
+      Surface.hider(false);
+      Surface.hider(false);
       new ZendeNex.Await().addDl((a) => Surface.hiderAw(a, true)).addDx(() => {
         out.aw = $("#HiderSurface").length;
         Surface.hider(false);
         done(out);
       }).commit();
     });
-    assert.deepStrictEqual(r, { after1Off: [1, "0.75", "rgb(0, 0, 0)"], clicks: 0, after2Off: 0, given: ["0.5", "rgb(255, 255, 255)"], aw: 1 });
+    assert.deepStrictEqual(r, { after1Off: [1, "0.75", "rgb(0, 0, 0)"], clicks: 0, after2Off: 0, given: ["0.5", "rgb(255, 255, 255)"], afterStrayOff: 1, aw: 1 });
   } finally { await page.close(); }
 });
 
@@ -44,16 +50,20 @@ test("the spinner nests, answers the Spinner event, shows a message, and SpinWai
       out.nested = count();
       Surface.spinnerOff();
       out.off = count();
-      $(document).trigger("Spinner", true);
+      $(document).trigger("Spinner");
       out.eventOn = count();
       $(document).trigger("Spinner", false);
       out.eventOff = count();
+      Surface.hider(true);
+      $(document).trigger("Spinner", false);
+      out.strayOff = count();
+      Surface.hider(false);
       let ready = false;
       Surface.spinWaitOn(() => { out.wait = count(); done(out); }, () => ready);
       out.waiting = count();
       setTimeout(() => ready = true, 100);
     });
-    assert.deepStrictEqual(r, { msg: "Loading", nested: "1/1", off: "0/0", eventOn: "1/1", eventOff: "0/0", waiting: "1/1", wait: "0/0" });
+    assert.deepStrictEqual(r, { msg: "Loading", nested: "1/1", off: "0/0", eventOn: "1/1", eventOff: "0/0", strayOff: "0/1", waiting: "1/1", wait: "0/0" });
   } finally { await page.close(); }
 });
 

@@ -14,7 +14,7 @@ namespace DrateVan {
 		}
 
 		public static void SytenexReady(System.Action fn) {
-			Ready(fn, null);
+			Ready(fn, SytenexTestReady);
 		}
 
 		/// <summary>

@@ -20,7 +20,7 @@ namespace SytenexMath {
 
 		//Converts a point to an angle
 		public static double ToAngle(int x, int y) {
-			double angle = (int)Math.Atan(y / x) * 360 / 2 / Math.PI;
+			double angle = Math.Atan((double)y / x) * 360 / 2 / Math.PI;
 			if (x >= 0 && y >= 0) {
 				return angle;
 			}
@@ -31,7 +31,7 @@ namespace SytenexMath {
 				else if (x < 0 && y < 0) {
 					angle = 180 + angle;
 				}
-				else if (x > 0 && y < 0) {
+				else if (x >= 0 && y < 0) {
 					angle = 360 + angle;
 				}
 				return angle;

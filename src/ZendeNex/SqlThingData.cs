@@ -95,9 +95,9 @@ namespace ZendeNex {
 
 		[PreserveCase]
 		public SqlThingData Isa(Type _type) {
-			if (_type != null) isa = _type.FullName;
+			if (Type.GetScriptType(_type) == "function") isa = _type.FullName;
 			else {
-				Debug.Assert(((string)(object)_type).CharAt(0) == '/' || ((string)(object)_type).CharAt(0) == '|', "isa non-type must start with / or |");
+				Debug.Assert(_type != null && (((string)(object)_type).CharAt(0) == '/' || ((string)(object)_type).CharAt(0) == '|'), "isa non-type must start with / or |");
 				isa = ((string)(object)_type);
 			}
 			return this;

@@ -154,7 +154,8 @@ namespace ZendeNex {
     /// milliseconds.
     /// </summary>
     public static void StoreThingAw(Await awp, SqlThingData td) {
-      if (td == null) { td = (SqlThingData)(object)jQuery.Extend(new SqlThingData(), td); }
+      // A plain ThingStore object is copied onto a new record.
+      if (!(td is SqlThingData)) { td = (SqlThingData)(object)jQuery.Extend(new SqlThingData(), td); }
 
       td.utc_modified = Date.Now.GetTime();
       td.isa = td.thing.GetType().FullName;
@@ -166,22 +167,23 @@ namespace ZendeNex {
 
 
 
+      var more = td.more;
       new Await()
         .AddAw(BrowserUser.WaitSessionLockAw)
         .AddDl((aw) => {
-          var more = td.more;
           Type.DeleteField(td, "more"); // don't store referenced objects
 
           // userId is always MasterId. The secret flag decides whether the insert goes to the
           // server or to the login-error handler.
           RawTransactAw(aw, new Dictionary("userId", Snsb.MasterId, "secret", td.secret), "insert", td);
-          // Only restored when it was set, so the caller's record keeps its references.
-          if (more != null) td.more = more;
         })
         .AddDx((aw) => {
           // The store's result is the server's boolean flag, not the returned content.
           aw.Result = aw.AjaxResult;
         })
+        // Restored once the transaction has sent the record, and only when it was set, so the
+        // caller's record keeps its references.
+        .Always((aw) => { if (more != null) td.more = more; })
         .Commit(awp);
     }
 
@@ -252,12 +254,12 @@ namespace ZendeNex {
         .AddDl((aw) => {
           var dict = new Dictionary("id", id, "userId", userId, "is", 0); // PHP does not query enums well
 
-          // With both id and userId null, no transaction is sent.
+          // With both id and userId null, no transaction is sent and the result is empty.
           if (id != null) { // fetch 1 object
             RawTransactAw(aw, dict, "selectById");
           } else if (userId != null) { // list of objects
             RawTransactAw(aw, dict, "selectByUser");
-          }
+          } else aw.Done(DefaultResult["content"]); // nothing
         })
         .AddDx((aw) => {
           if (aw.Result != null) {

@@ -128,7 +128,8 @@ namespace ZendeNex {
         }
       } else {
         // The hider and the .HiderSpinner elements are removed only when the count falls to zero.
-        if (--_hiderCount > 0)
+        // An off call while no hider is on leaves the count at zero.
+        if (_hiderCount > 0 && --_hiderCount > 0)
           return (jQueryObject)jQuery.Select("#HiderSurface");
         else {
           jQuery.Select(".HiderSpinner").Remove();
@@ -302,7 +303,8 @@ namespace ZendeNex {
     /// <param name="on">true to turn on spinner, false to turn off</param>
     /// <param name="opacity">hider opacity (defaults to 0.8)</param>
     public static void SpinnerTg(jQueryEvent e, bool on, double opacity) {
-      if (on) {
+      // The event without an argument, as above, turns the spinner on.
+      if (on || Arguments.Length < 2) {
         if (_spinnerCnt++ > 0) return;
         // Only the first of nested on calls creates the hider and spinner. A non-numeric opacity
         // falls back to 0.8.
@@ -322,10 +324,9 @@ namespace ZendeNex {
               -1
         );
       } else {
-        if (--_spinnerCnt > 0) return;
-        // Resets to zero so that extra off calls never leave the count negative. Without this, a
-        // later on call would not show the spinner.
-        _spinnerCnt = 0;
+        // An off call while the spinner is not on changes nothing, so another caller's hider
+        // stays and the count never goes negative.
+        if (_spinnerCnt == 0 || --_spinnerCnt > 0) return;
         Surface.Hider(false);
         jQuery.Select("#HiderSpinner").Remove();
       }

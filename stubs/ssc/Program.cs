@@ -210,6 +210,7 @@ class Emitter {
       case CastExpressionSyntax c: return Expr(c.Expression);
       case BinaryExpressionSyntax b: {
         if (b.IsKind(SyntaxKind.AsExpression)) return Expr(b.Left);
+        if (b.IsKind(SyntaxKind.IsExpression)) return $"{Sub(b.Left)} instanceof {Expr(b.Right)}";
         var op = b.OperatorToken.Text;
         if ((op == "==" || op == "!=") && !(b.Left.IsKind(SyntaxKind.NullLiteralExpression) || b.Right.IsKind(SyntaxKind.NullLiteralExpression))) op += "=";
         return $"{Sub(b.Left)} {op} {Sub(b.Right)}";
