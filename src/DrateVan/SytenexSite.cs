@@ -13,7 +13,7 @@ namespace DrateVan {
 			return true;
 		}
 
-		public static void SytenexReady(System.Action fn) {
+		public static void SytenexReady(Action fn) {
 			Ready(fn, SytenexTestReady);
 		}
 

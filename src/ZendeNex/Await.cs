@@ -128,7 +128,7 @@ namespace ZendeNex {
 			foreach (Action<Await> fn in _always) fn(this);
 			if (_parent == null) return;
 			if (aborted) { _parent.Abort(); return; }
-			foreach (KeyValuePair<string, object> kv in (IEnumerable)(object)this) {
+			foreach (KeyValuePair<string, object> kv in (IEnumerable)this) {
 				if (kv.Key.CharAt(0) != '_' && Type.GetScriptType(kv.Value) != "function") Type.SetField(_parent, kv.Key, kv.Value);
 			}
 			_parent.Done();

@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Serialization;
 
@@ -11,7 +10,7 @@ namespace ZendeNex {
 		/// </summary>
 		public static Dictionary Data(Dictionary fields) {
 			var rv = new Dictionary();
-			foreach (KeyValuePair<string, object> kv in (IEnumerable)fields) {
+			foreach (KeyValuePair<string, object> kv in fields) {
 				rv[kv.Key] = Type.GetScriptType(kv.Value) == "string" ? kv.Value : Json.Stringify(kv.Value);
 			}
 			return rv;

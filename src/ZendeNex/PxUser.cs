@@ -152,8 +152,8 @@ a.CloseLoginFrame {
 			// window globals before reporting the result.
 			OpenIFrame(delegate {
 				Close();
-				Type.DeleteField(Window.Self as object, "LoginFn");
-				Type.DeleteField(Window.Self as object, "LoginWin");
+				Type.DeleteField(Window.Self, "LoginFn");
+				Type.DeleteField(Window.Self, "LoginWin");
 				lgFn();
 			});
 			BrowserUser.ReloadSessionAw(Await.AsyncAw);
@@ -162,7 +162,7 @@ a.CloseLoginFrame {
 		static void OpenWin(Action fn) {
 			_loginWin = Window.Open(_thisUrl ?? LoginUrl, LoginWinName, WindowFeatures + String.Format(",top={0},left={1}", PosTop() + 50, PosLeft() + 50));
 			Script.Literal("window.LoginWin = {0}", _loginWin);
-			if (fn != null) Script.Literal("{0}['LoginFn'] = {1}", Window.Self as object, fn);
+			if (fn != null) Script.Literal("{0}['LoginFn'] = {1}", Window.Self, fn);
 			Snsb.Defer(delegate {
 				Script.Literal("{0}.focus()", _loginWin);
 			}, 300);
@@ -192,9 +192,9 @@ a.CloseLoginFrame {
 			// We must wait for iframe to load this domain.
 			Snsb.Defer(delegate {
 				// then set opener -- doesn't stick unless we do it after the iframe has login.php data
-				Type.SetField(iFrameWin as object, "opener", Window.Self as object);
+				Type.SetField(iFrameWin, "opener", Window.Self);
 			});
-			if (fn != null) Script.Literal("{0}['LoginFn'] = {1}", Window.Self as object, fn);
+			if (fn != null) Script.Literal("{0}['LoginFn'] = {1}", Window.Self, fn);
 		}
 		/// <summary>
 		/// Can be called repeatedly; the hider is turned off only when an overlay was actually

@@ -98,7 +98,7 @@ namespace ZendeNex {
 			if (Type.GetScriptType(_type) == "function") isa = _type.FullName;
 			else {
 				Debug.Assert(_type != null && (((string)(object)_type).CharAt(0) == '/' || ((string)(object)_type).CharAt(0) == '|'), "isa non-type must start with / or |");
-				isa = ((string)(object)_type);
+				isa = (string)(object)_type;
 			}
 			return this;
 		}

@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Serialization;
@@ -95,7 +94,7 @@ namespace ZendeNex {
       }
 
       var keys = (Dictionary)(object)ids;
-      foreach (KeyValuePair<string, object> kv in (IEnumerable)keys) { rv.Add("(" + kv.Key + ")"); }
+      foreach (KeyValuePair<string, object> kv in keys) { rv.Add("(" + kv.Key + ")"); }
       return rv;
     }
 
@@ -155,7 +154,7 @@ namespace ZendeNex {
     /// </summary>
     public static void StoreThingAw(Await awp, SqlThingData td) {
       // A plain ThingStore object is copied onto a new record.
-      if (!(td is SqlThingData)) { td = (SqlThingData)(object)jQuery.Extend(new SqlThingData(), td); }
+      if (!(td is SqlThingData)) { td = (SqlThingData)jQuery.Extend(new SqlThingData(), td); }
 
       td.utc_modified = Date.Now.GetTime();
       td.isa = td.thing.GetType().FullName;
@@ -221,7 +220,7 @@ namespace ZendeNex {
             var ix = 0; var objs = (List<SqlThingData>)aw.Result;
             // Rows arrive as plain JSON objects. jQuery.Extend copies each one onto a new
             // SqlThingData.
-            foreach (SqlThingData td in objs) { objs[ix++] = (SqlThingData)(object)jQuery.Extend(new SqlThingData(), td); }
+            foreach (SqlThingData td in objs) { objs[ix++] = (SqlThingData)jQuery.Extend(new SqlThingData(), td); }
             aw.Result = objs;
           }
 
@@ -264,7 +263,7 @@ namespace ZendeNex {
         .AddDx((aw) => {
           if (aw.Result != null) {
             var ix = 0; var objs = (List<SqlThingData>)aw.Result;
-            foreach (SqlThingData td in objs) { objs[ix++] = (SqlThingData)(object)jQuery.Extend(new SqlThingData(), td); }
+            foreach (SqlThingData td in objs) { objs[ix++] = (SqlThingData)jQuery.Extend(new SqlThingData(), td); }
             aw.Result = objs;
           }
         })

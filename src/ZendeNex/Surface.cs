@@ -115,7 +115,7 @@ namespace ZendeNex {
       opacity = Script.Value(opacity, 0.75);
       if (hiderOn) {
         if (_hiderCount++ > 0)
-          return (jQueryObject)jQuery.Select("#HiderSurface");
+          return jQuery.Select("#HiderSurface");
         else {
           HiderElement = jQuery.FromHtml("<div id='HiderSurface'/>")
             .AppendTo(Document.Body)
@@ -130,7 +130,7 @@ namespace ZendeNex {
         // The hider and the .HiderSpinner elements are removed only when the count falls to zero.
         // An off call while no hider is on leaves the count at zero.
         if (_hiderCount > 0 && --_hiderCount > 0)
-          return (jQueryObject)jQuery.Select("#HiderSurface");
+          return jQuery.Select("#HiderSurface");
         else {
           jQuery.Select(".HiderSpinner").Remove();
           jQueryObject el = HiderElement;
@@ -171,7 +171,7 @@ namespace ZendeNex {
           // Only a mousedown on the glass itself, not on a child, turns the glass off, and only
           // when a click handler was given. GlassOff then runs the handler stored under
           // GlassOffFn. Every mousedown is cancelled either way.
-          if ((Element)e.Target == glass[0]) {
+          if (e.Target == glass[0]) {
             if (clickFn != null) {
               Surface.GlassOff();
             }

@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using jQueryApi;
@@ -26,7 +25,7 @@ namespace ZendeNex {
       foreach (Dictionary dict in list) {
         if (ix++ == 0) { // <th>
           var th = jQuery.FromHtml("<tr/>").AppendTo(table);
-          foreach (KeyValuePair<string, object> kv in (IEnumerable)dict) {
+          foreach (KeyValuePair<string, object> kv in dict) {
             if (opt.skip.Contains(kv.Key)) continue;
             jQuery.FromHtml("<th/>")
               .Text(kv.Key)
@@ -35,7 +34,7 @@ namespace ZendeNex {
         }
 
         var tr = jQuery.FromHtml("<tr/>").AppendTo(table);
-        foreach (KeyValuePair<string, object> kv in (IEnumerable)dict) {
+        foreach (KeyValuePair<string, object> kv in dict) {
           if (opt.skip.Contains(kv.Key)) continue;
           jQuery.FromHtml("<td/>")
             .Text((kv.Value ?? "").ToString())

@@ -119,10 +119,10 @@ namespace ZendeNex
 			// return all elements in the tinymce document matching selector
 			try {          
         if (editorId != null) {
-          return jQuery.Select(selector, (jQueryApi.jQueryObject)Script.Literal("tinymce.get({0}).getBody()",editorId));
+          return jQuery.Select(selector, (jQueryObject)Script.Literal("tinymce.get({0}).getBody()",editorId));
         }
         else {
-          return jQuery.Select(selector, (jQueryApi.jQueryObject)Script.Literal("tinymce.activeEditor.getBody()"));
+          return jQuery.Select(selector, (jQueryObject)Script.Literal("tinymce.activeEditor.getBody()"));
         }
 			} 
 			catch {
