@@ -27,12 +27,10 @@ namespace DrateVan {
 				Snsb.Defer(fn);
 			}
 			else if (!(bool)Script.Literal("window.jQuery") || (string)Script.Literal("typeof(window.jQuery)") != "function") {
-				Action wait = () => Ready(fn, testReady);
-				Snsb.Defer(wait);
+				Snsb.Defer(() => Ready(fn, testReady));
 			}
 			else if (testReady != null && !testReady()) {
-				Action wait = () => Ready(fn, testReady);
-				Snsb.Defer(wait);
+				Snsb.Defer(() => Ready(fn, testReady));
 			}
 			else {
 				Script.Literal("window.$ = window.jQuery");

@@ -93,9 +93,7 @@ a.CloseLoginFrame {
 				SettingsUrl = Uri.Join(Project.Config.SessionPath, "user_settings.php");
 				LoginWinName = "MelneBexLogin";
 				WindowFeatures = "toolbar=no,scrollbars=yes,resizable=yes,location=no,status=no,menubar=no,width=320,height=480";
-				return;
 			}, () => { return Project.Config.SessionPath != null; });
-			return;
 		}
 		public static bool IsLoggedIn {
 			get { return (BrowserUser.Session.userId != null); }
@@ -107,7 +105,6 @@ a.CloseLoginFrame {
 				Login(fn);
 			}
 			else fn(true);
-			return;
 		}
 
 		// no window title -- corner X for closing login iframe
@@ -117,7 +114,6 @@ a.CloseLoginFrame {
 			fn = fn ?? delegate { };
 			_thisUrl = LoginUrl;
 			LoginSub(fn);
-			return;
 		}
 
 		public static void Settings() {
@@ -172,9 +168,8 @@ a.CloseLoginFrame {
 			// An empty title becomes a close link and a string is wrapped in a span; any other
 			// value must already be a jQuery object, because it is cast and appended below.
 			if (Snsb.IsEmpty(_title)) {
-				jQueryObject closer = jQuery.FromHtml("<a class='CloseLoginFrame' title='close'>✕</a>")
+				_title = jQuery.FromHtml("<a class='CloseLoginFrame' title='close'>✕</a>")
 				.Click(a => Close());
-				_title = closer;
 			}
 			else if (Type.GetScriptType(_title) == "string") {
 				_title = jQuery.FromHtml(String.Format("<span>{0}</span>", _title));
@@ -208,7 +203,6 @@ a.CloseLoginFrame {
 				_iFrameEl = null;
 				Surface.Hider(false);
 			}
-			return;
 		}
 		/// <summary>
 		/// Falls back to 0 when neither property exists; OpenWin adds 50 to place the popup.

@@ -202,7 +202,7 @@ namespace ZendeNex {
     static bool _isLoading = false;
     public static void RetrieveTopicsAw(Await awp, string topic, string userId, bool secret) {
       // A busy call is re-queued through Snsb.Defer and checks the flag again on each attempt.
-      if (_isLoading) { Action act = null; act = () => { RetrieveTopicsAw(awp, topic, userId, secret); }; Snsb.Defer(act, 13); return; }
+      if (_isLoading) { Snsb.Defer(() => { RetrieveTopicsAw(awp, topic, userId, secret); }, 13); return; }
 
       _isLoading = true;
 
@@ -243,7 +243,7 @@ namespace ZendeNex {
     [AlternateSignature]
     public static extern void RetrieveThingsAw(Await awp, string id);
     public static void RetrieveThingsAw(Await awp, string id, string userId) {
-      if (_isLoading) { Action act = null; act = () => { RetrieveThingsAw(awp, id, userId); }; Snsb.Defer(act, 13); return; }
+      if (_isLoading) { Snsb.Defer(() => { RetrieveThingsAw(awp, id, userId); }, 13); return; }
       _isLoading = true;
 
 
@@ -276,7 +276,7 @@ namespace ZendeNex {
 
 
     public static void SearchThingsAw(Await awp, string search) {
-      if (_isLoading) { Action act = null; act = () => { SearchThingsAw(awp, search); }; Snsb.Defer(act, 13); return; }
+      if (_isLoading) { Snsb.Defer(() => { SearchThingsAw(awp, search); }, 13); return; }
 
       _isLoading = true;
 
