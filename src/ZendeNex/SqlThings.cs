@@ -159,7 +159,7 @@ namespace ZendeNex {
       td.utc_modified = Date.Now.GetTime();
       td.isa = td.thing.GetType().FullName;
       // Drops a null also so it does not appear in the stored record.
-      if (td.also == null) Type.DeleteField(td, "also");
+      if (td.also == null) Type.DeleteField(td, SqlThingData.AlsoField);
 
       // The caller's await can read the record that was sent from ThingKey.
       awp[ThingKey] = td;
@@ -170,7 +170,7 @@ namespace ZendeNex {
       new Await()
         .AddAw(BrowserUser.WaitSessionLockAw)
         .AddDl((aw) => {
-          Type.DeleteField(td, "more"); // don't store referenced objects
+          Type.DeleteField(td, SqlThingData.MoreField); // don't store referenced objects
 
           // userId is always MasterId. The secret flag decides whether the insert goes to the
           // server or to the login-error handler.
@@ -306,16 +306,16 @@ namespace ZendeNex {
 
     [AlternateSignature]
     public static extern void RemoveThing(SqlThingData td);
-    public static void RemoveThing(object mpx) { RemoveThingAw(Await.AsyncAw, mpx); }
+    public static void RemoveThing(object tdOrId) { RemoveThingAw(Await.AsyncAw, tdOrId); }
     [AlternateSignature]
     public static extern void RemoveThingAw(Await awp, SqlThingData td);
-    public static void RemoveThingAw(Await awp, object mpx) {
+    public static void RemoveThingAw(Await awp, object tdOrId) {
       // Accepts a bare id string or a record.
       string id = // regular functions take {id, thing} or just id
 
-          Type.GetScriptType(mpx) == "string"
-        ? (string)mpx
-        : ((SqlThingData)mpx).id;
+          Type.GetScriptType(tdOrId) == "string"
+        ? (string)tdOrId
+        : ((SqlThingData)tdOrId).id;
 
 
 
@@ -435,10 +435,10 @@ namespace ZendeNex {
                   // retry after login by calling redo with an await. Otherwise the handler must
                   // complete aw itself.
                   if (db.loginError && _loginErrEvReg) {
-                    Action<Await> api = (aw_) => { // re-invoke this raw transact
-                      RawTransactAw(aw_, keys, transact, content);
+                    Action<Await> redo = (redoAw) => { // re-invoke this raw transact
+                      RawTransactAw(redoAw, keys, transact, content);
                     };
-                    var opt = new SqlThingsEvObject("redo", api, "awp", aw, "db", db, "keys", keys, "td", content);
+                    var opt = new SqlThingsEvObject("redo", redo, "awp", aw, "db", db, "keys", keys, "td", content);
 
                     jQuery.Document.Trigger(LoginErrEw, new object[] { opt });
                   } else aw.Done(DefaultResult["content"]); // nothing

@@ -185,11 +185,11 @@ namespace ZendeNex {
       jQuery.Window.Unbind("resize.Glass").Bind("resize.Glass", delegate {
         // capture our users function if any
         jQueryObject el = jQuery.Select("body > .VirtualGlass");
-        var clickFn1 = (jQueryEventHandler)el.GetDataValue("GlassOffFn");
+        var storedClickFn = (jQueryEventHandler)el.GetDataValue("GlassOffFn");
         // remove ourselves so turning off glass doesn't call the users function
         el.RemoveData("GlassOffFn");
         GlassOff();
-        Glass(clickFn1);
+        Glass(storedClickFn);
       });
       return glass;
     }
@@ -208,19 +208,19 @@ namespace ZendeNex {
       jQueryObject el = jQuery.Select("body > .VirtualGlass");
       if (el.Length > 0) {
         el.Each(delegate(int i, Element domEl) {
-          var el2 = jQuery.FromElement(domEl);
-          var fn = (Action)el2.GetDataValue("GlassOffFn");
+          var glass = jQuery.FromElement(domEl);
+          var fn = (Action)glass.GetDataValue("GlassOffFn");
           // When noClick is omitted, it is falsy, so the stored handler runs.
           if (!noClick && fn != null)
             fn();
           // An element whose GlassStay data is not truthy is removed, and all ".Glass" window
           // handlers are unbound with it.
-          if (!(bool)el2.GetDataValue("GlassStay")) {
+          if (!(bool)glass.GetDataValue("GlassStay")) {
             jQuery.Window.Unbind(".Glass");
             // remove data and element
-            el2.RemoveData("GlassOffFn");
-            el2.RemoveData("GlassStay");
-            el2.Remove();
+            glass.RemoveData("GlassOffFn");
+            glass.RemoveData("GlassStay");
+            glass.Remove();
           }
         });
       }
